@@ -57,6 +57,9 @@ namespace WorldBuilder.Nodes
             Guid boolOutputId, Guid boolOutputRef)
         {
             m_Operation = operation;
+            m_ListView = new DropdownField(m_ComparisonList, m_ComparisonList.IndexOf(m_Operation));
+            m_ListView.RegisterValueChangedCallback(evt => m_Operation = evt.newValue);
+            Add(m_ListView);
             var flowInput = new InputBase(NodeTree, nodeInstanceGuid, flowInputId, "", VarType.Flow, SYMBOL_FLOW);
             flowInput.OutputReference = flowInputRef;
             flowInput.RunAction = RunAction;

@@ -75,6 +75,9 @@ namespace WorldBuilder.Nodes
             Guid floatOutputId, Guid floatOutputRef)
         {
             m_Operation = operation;
+            m_ListView = new DropdownField(m_ComparisonList, m_ComparisonList.IndexOf(m_Operation));
+            m_ListView.RegisterValueChangedCallback(evt => m_Operation = evt.newValue);
+            Add(m_ListView);
             var flowInput = new InputBase(NodeTree, nodeInstanceGuid, flowInputId, "", VarType.Flow, SYMBOL_FLOW);
             flowInput.OutputReference = flowInputRef;
             flowInput.RunAction = RunAction;
@@ -126,7 +129,8 @@ namespace WorldBuilder.Nodes
                         break;
 
                     // 0.0174532924f is π/180, which converts degrees to radians. For example, "deg
-                    // sin" of 90 gives sin(π/2) = 1.
+                    // sin" of 90 gives sin(π/2) = 1. The inverse functions take a ratio and give
+                    // degrees through 57.29578f (180/π), so "deg asin" of 1 gives 90.
                     case "deg sin":
                         m_Result = Mathf.Sin(0.0174532924f * x);
                         break;
@@ -137,13 +141,13 @@ namespace WorldBuilder.Nodes
                         m_Result = Mathf.Tan(0.0174532924f * x);
                         break;
                     case "deg asin":
-                        m_Result = Mathf.Asin(0.0174532924f * x);
+                        m_Result = 57.29578f * Mathf.Asin(x);
                         break;
                     case "deg acos":
-                        m_Result = Mathf.Acos(0.0174532924f * x);
+                        m_Result = 57.29578f * Mathf.Acos(x);
                         break;
                     case "deg atan":
-                        m_Result = Mathf.Atan(0.0174532924f * x);
+                        m_Result = 57.29578f * Mathf.Atan(x);
                         break;
                     case "deg to rad":
                         m_Result = 0.0174532924f * x;

@@ -58,6 +58,7 @@ namespace WorldBuilder.Nodes.IO
             // reports.
             m_Vector3Value = GetVector3Value();
             Type = NodeFactory.VarType.Vector3;
+            m_ParseValue = ParseValue;
         }
 
         /// <summary>

@@ -58,6 +58,7 @@ namespace WorldBuilder.Nodes.IO
             // getter reports.
             m_Vector4Value = GetVector4Value();
             Type = NodeFactory.VarType.Vector4;
+            m_ParseValue = ParseValue;
         }
 
         private bool ParseValue(string valueString)

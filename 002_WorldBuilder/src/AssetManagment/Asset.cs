@@ -42,6 +42,14 @@ namespace WorldBuilder.AssetManagment
 
         private Action<Asset> OnAssetDownloaded;
 
+        public Asset(AssetMetaData metaData, IAssetsProvider provider, LoadAssetProcessBase loadProcess, string localAssetPath)
+        {
+            m_MetaData = metaData;
+            m_Provider = provider;
+            m_LoadProcess = loadProcess;
+            m_LocalAssetPath = localAssetPath;
+        }
+
         /// <summary>
         /// Whether the asset has been loaded into the instance
         /// </summary>

@@ -9,8 +9,6 @@ using System.Globalization;
 using CsvHelper.Configuration;
 using System.IO;
 
-using UnityEngine.UI;
-
 
 namespace WorldBuilder.Core.Components
 {
@@ -45,12 +43,11 @@ namespace WorldBuilder.Core.Components
             }
 
             int index = GetLanguageIndex();
-            // Throws if the key is missing; the index comes from header columns, so it equals the
-            // list slot only when the matched columns come first in order.
+            // Throws if the key is missing.
             string temp = m_TextLibrary[key][index];
-            // The fallback needs a column headed "english", else the lookup throws.
-            if (string.IsNullOrEmpty(temp)) temp = m_TextLibrary["english"][index]; // Default to english if no translation is valid
-            if (string.IsNullOrEmpty(temp)) temp = m_TextLibrary["key"][index]; // Use the key if the english doesn't work either
+            int englishIndex = m_Languages.FindIndex(l => l.Key == "english");
+            if (string.IsNullOrEmpty(temp) && englishIndex >= 0) temp = m_TextLibrary[key][englishIndex]; // Default to english if no translation is valid
+            if (string.IsNullOrEmpty(temp)) temp = key; // Use the key if the english doesn't work either
             if (string.IsNullOrEmpty(temp)) temp = "NO TEXT FOUND"; // Else print NO TEXT FOUND
             return temp;
         }
@@ -181,16 +178,20 @@ namespace WorldBuilder.Core.Components
             m_EntriesCounted = true;
         }
 
+        /// <summary>
+        /// The slot of the system language's column in an entry's list, which holds the matched
+        /// columns in header order.
+        /// </summary>
         private int GetLanguageIndex()
         {
             SystemLanguage currentLanguage = Application.systemLanguage;
 
-            foreach (var l in m_Languages)
+            for (int i = 0; i < m_Languages.Count; i++)
             {
-                if (l.Key == currentLanguage.ToString().ToLower()) return l.Index;
+                if (m_Languages[i].Key == currentLanguage.ToString().ToLower()) return i;
             }
 
-            // Column 0 is the fallback when the system language has no column.
+            // Slot 0 is the fallback when the system language has no column.
             return 0;
         }
 

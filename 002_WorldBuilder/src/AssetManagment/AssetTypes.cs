@@ -1,0 +1,9 @@
+namespace WorldBuilder.AssetManagment
+{
+    public enum AssetTypes
+    {
+        Model,
+        Material,
+        Text
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the singletons hold static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WorldBuilder.Tests
+{
+    /// <summary>
+    /// Destroys the objects a test made, so that none is left for the next test to find.
+    /// </summary>
+    public abstract class SceneTest : IDisposable
+    {
+        private readonly List<GameObject> m_Made = new List<GameObject>();
+
+        protected GameObject Make(string name = "")
+        {
+            var gameObject = new GameObject(name);
+            m_Made.Add(gameObject);
+            return gameObject;
+        }
+
+        protected static string CaptureConsole(Action action)
+        {
+            var original = Console.Out;
+            var writer = new StringWriter();
+            Console.SetOut(writer);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+            return writer.ToString();
+        }
+
+        public void Dispose()
+        {
+            foreach (var gameObject in m_Made) UnityEngine.Object.Destroy(gameObject);
+        }
+    }
+}
