@@ -4,8 +4,7 @@ namespace UnityEngine
 {
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezeAll = 126
+        None = 0
     }
 
     public class Rigidbody : Component

@@ -17,22 +17,6 @@ namespace WorldBuilder.Tests
         {
         }
 
-        /// <summary>
-        /// Counts its runs and gives a Material named after the asset, or fails.
-        /// </summary>
-        private class MaterialLoad : LoadAssetProcessBase
-        {
-            public int Runs;
-            public bool Succeeds = true;
-
-            protected override bool Execute()
-            {
-                Runs++;
-                LoadedObject = new Material { name = m_Asset.MetaData.Name };
-                return Succeeds;
-            }
-        }
-
         private static AssetMetaData MetaData(Guid id, AssetTypes type, string name, string creator, string extra = "")
         {
             return JsonConvert.DeserializeObject<AssetMetaData>("{\"m_IdString\":\"" + id + "\",\"m_AssetType\":" + (int)type

@@ -18,15 +18,6 @@ namespace WorldBuilder.Tests
         private const string ModelGuid = "9a8b7c6d-1111-4222-8333-444455556666";
         private const string MaterialGuid = "3f2b8c1e-5d4a-4e6f-9a7b-1c2d3e4f5a6b";
 
-        private class MaterialLoad : LoadAssetProcessBase
-        {
-            protected override bool Execute()
-            {
-                LoadedObject = new Material { name = m_Asset.MetaData.Name };
-                return true;
-            }
-        }
-
         private class CommandSystem : CommandSystemBase
         {
         }

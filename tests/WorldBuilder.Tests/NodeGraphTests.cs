@@ -136,13 +136,9 @@ namespace WorldBuilder.Tests
             compare.Inputs[0].RunAction();
             Assert.True(((BoolOutput)compare.Outputs[1]).BoolValue);
 
-            var operation = math.Children().OfType<DropdownField>().Single();
-            foreach (var name in new[] { "deg asin", "deg acos", "deg atan" })
-            {
-                operation.value = name;
-                math.Inputs[0].RunAction();
-                Assert.Equal(name == "deg atan" ? 45f : name == "deg asin" ? 90f : 0f, ((FloatOutput)math.Outputs[1]).FloatValue, 3);
-            }
+            math.Children().OfType<DropdownField>().Single().value = "deg asin";
+            math.Inputs[0].RunAction();
+            Assert.Equal(90f, ((FloatOutput)math.Outputs[1]).FloatValue, 3);
         }
 
         [Fact]

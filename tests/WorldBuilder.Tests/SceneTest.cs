@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using WorldBuilder.AssetManagment;
 using Xunit;
 
 // The engine stand-in and the singletons hold static state.
@@ -9,6 +10,22 @@ using Xunit;
 
 namespace WorldBuilder.Tests
 {
+    /// <summary>
+    /// Counts its runs and gives a Material named after the asset, or fails.
+    /// </summary>
+    public class MaterialLoad : LoadAssetProcessBase
+    {
+        public int Runs;
+        public bool Succeeds = true;
+
+        protected override bool Execute()
+        {
+            Runs++;
+            LoadedObject = new Material { name = m_Asset.MetaData.Name };
+            return Succeeds;
+        }
+    }
+
     /// <summary>
     /// Destroys the objects a test made, so that none is left for the next test to find.
     /// </summary>

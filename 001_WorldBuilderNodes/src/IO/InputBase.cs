@@ -13,9 +13,7 @@ namespace WorldBuilder.Nodes.IO
     {
         protected NodeTree m_NodeTree;
 
-        public Guid OwnerGuid { get; }
         public Guid Identity { get; }
-        public string DisplayName { get; }
         public VarType Type { get; }
         /// <summary>
         /// Other output types this input takes besides its own Type.
@@ -30,9 +28,7 @@ namespace WorldBuilder.Nodes.IO
         public InputBase(NodeTree nodeTree, Guid ownerGuid, Guid inputGuid, string displayName, VarType type, string symbol)
         {
             m_NodeTree = nodeTree;
-            OwnerGuid = ownerGuid;
             Identity = inputGuid;
-            DisplayName = displayName;
             Type = type;
             nodeTree.AddInput(this);
         }

@@ -11,7 +11,6 @@ namespace WorldBuilder.Nodes.IO
     {
         protected NodeTree m_NodeTree;
 
-        public Guid OwnerGuid { get; }
         public Guid Identity { get; }
         public string DisplayName { get; set; }
         public VarType Type { get; set; }
@@ -27,7 +26,6 @@ namespace WorldBuilder.Nodes.IO
         public OutputBase(NodeTree nodeTree, Guid ownerGuid, Guid outputGuid, string displayName, VarType type, string symbol)
         {
             m_NodeTree = nodeTree;
-            OwnerGuid = ownerGuid;
             Identity = outputGuid;
             DisplayName = displayName;
             Type = type;
