@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the application's language, logging and the
-// serialization callback interface.
+// serialization callback interface and field attribute.
 using System;
 using System.Globalization;
 
@@ -36,6 +36,11 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
     }
 
     public interface ISerializationCallbackReceiver

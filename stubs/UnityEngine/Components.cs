@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): physics, mesh and rendering components that only
 // hold their values.
+using System;
+
 namespace UnityEngine
 {
     public enum RigidbodyConstraints
@@ -9,10 +11,18 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
+        private Vector3 m_Velocity;
+        private Vector3 m_AngularVelocity;
+
+        /// <summary>
+        /// Reading the motion of a destroyed rigidbody throws, as the engine's does.
+        /// </summary>
+        public Vector3 velocity { get => Alive(m_Velocity); set => m_Velocity = value; }
+        public Vector3 angularVelocity { get => Alive(m_AngularVelocity); set => m_AngularVelocity = value; }
         public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
+
+        private Vector3 Alive(Vector3 value) => m_Destroyed ? throw new InvalidOperationException("The Rigidbody has been destroyed.") : value;
     }
 
     public class Collider : Component

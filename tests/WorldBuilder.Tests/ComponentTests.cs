@@ -82,9 +82,10 @@ namespace WorldBuilder.Tests
             Assert.Same(provider, solid.GetComponent<TeleportationArea>().teleportationProvider);
             Assert.False(solid.TryGetComponent(out XRGrabInteractable _));
 
-            var placed = Restore("Grabbable", false);
+            var placed = Restore("Grabbable", false, ",\"FlyBack\":true");
             Assert.False(placed.TryGetComponent(out Rigidbody _));
             Assert.False(placed.TryGetComponent(out XRGrabInteractable _));
+            EngineLoop.RunFrame(0.1f);
         }
 
         [Fact]

@@ -15,13 +15,13 @@ namespace WorldBuilder.AssetManagment
     [Serializable]
     public class AssetMetaData : ISerializationCallbackReceiver
     {
-        [JsonProperty] private string m_IdString;
+        [JsonProperty, SerializeField] private string m_IdString;
 
         private Guid m_Id;
         [JsonIgnore]
         public Guid Id => m_Id;
 
-        [JsonProperty] private AssetTypes m_AssetType;
+        [JsonProperty, SerializeField] private AssetTypes m_AssetType;
         [JsonIgnore]
         public AssetTypes AssetType => m_AssetType;
 
@@ -32,19 +32,19 @@ namespace WorldBuilder.AssetManagment
         /// <summary>
         /// Name of asset
         /// </summary>
-        [JsonProperty] private string m_Name;
+        [JsonProperty, SerializeField] private string m_Name;
         [JsonIgnore]
         public string Name => m_Name;
 
         /// <summary>
         /// Description of Asset
         /// </summary>
-        [JsonProperty] private string m_Description;
+        [JsonProperty, SerializeField] private string m_Description;
 
         /// <summary>
         /// A texture2D icon for this asset
         /// </summary>
-        [JsonProperty] private byte[] m_IconRaw;
+        [JsonProperty, SerializeField] private byte[] m_IconRaw;
         private Texture2D m_Icon;
 
         /// <summary>

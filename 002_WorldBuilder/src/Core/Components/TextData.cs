@@ -70,40 +70,45 @@ namespace WorldBuilder.Core.Components
             // Writes to a fixed temp file name, so two calls at once would share the same file.
             File.WriteAllText(tempPath, value);
 
-            using (var reader = new StreamReader(tempPath))
-            using (var csv = new CsvReader(reader, config))
+            try
             {
-                // Read before the headers are parsed, when m_Languages is empty, so this is always
-                // 0 and entries are keyed by the first column.
-                int languageKeyIndex = GetLanguageIndex();
-
-                while (csv.Read())
+                using (var reader = new StreamReader(tempPath))
+                using (var csv = new CsvReader(reader, config))
                 {
-                    // Get headers
-                    if(isChart && !firstRead)
-                    {
-                        GetHeaders(csv, out isChart);
-                        firstRead = true;
-                    } 
-                    // Get entries if we are a chart
-                    else if(isChart && firstRead)
-                    {
-                        GetEntries(csv, languageKeyIndex);
-                    }
+                    // Column of the key, set once the headers are parsed.
+                    int languageKeyIndex = 0;
 
-                    // Get entries if not a chart
-                    if(!isChart)
+                    while (csv.Read())
                     {
-                        // Header check failed: the whole input is kept as a single plain text.
-                        m_TextLibrary.Add("key", new List<string>());
-                        m_TextLibrary["key"].Add(value);
-                        break;
+                        // Get headers
+                        if(isChart && !firstRead)
+                        {
+                            GetHeaders(csv, out isChart);
+                            languageKeyIndex = m_Languages.Find(l => l.Key == "key")?.Index ?? 0;
+                            firstRead = true;
+                        } 
+                        // Get entries if we are a chart
+                        else if(isChart && firstRead)
+                        {
+                            GetEntries(csv, languageKeyIndex);
+                        }
+
+                        // Get entries if not a chart
+                        if(!isChart)
+                        {
+                            // Header check failed: the whole input is kept as a single plain text.
+                            m_TextLibrary.Add("key", new List<string>());
+                            m_TextLibrary["key"].Add(value);
+                            break;
+                        }
                     }
                 }
             }
-
-            // Cleanup
-            File.Delete(tempPath);
+            finally
+            {
+                // Cleanup, also when parsing throws
+                File.Delete(tempPath);
+            }
         }
 
         /// <summary>

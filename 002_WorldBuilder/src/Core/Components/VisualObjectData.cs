@@ -96,16 +96,16 @@ namespace WorldBuilder.Core.Components
             // Rigidbody
             if (m_ObjectType == VisualObjectTypes.Grabbable)
             {
-                // Only grabbable objects get a rigidbody, and Update and the fly-back coroutine
-                // read m_Rigidbody without a null check, so fly back needs the Grabbable type.
+                // Only grabbable objects get a rigidbody; Update skips fly back without one, and
+                // the fly-back coroutine reads m_Rigidbody without a null check.
                 m_Rigidbody = this.AddOrGetComponent<Rigidbody>();
             }
         }
 
         private void Update()
         {
-            // Don't run this if it's not fly back
-            if (!m_FlyBack)
+            // Don't run this if it's not fly back, or if there is no rigidbody to watch
+            if (!m_FlyBack || m_Rigidbody == null)
             {
                 return;
             }
@@ -223,6 +223,7 @@ namespace WorldBuilder.Core.Components
             if (TryGetComponent(out Rigidbody rigidBody))
             {
                 Destroy(rigidBody);
+                m_Rigidbody = null;
             }
         }
 
