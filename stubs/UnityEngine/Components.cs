@@ -12,17 +12,14 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         private Vector3 m_Velocity;
-        private Vector3 m_AngularVelocity;
 
         /// <summary>
-        /// Reading the motion of a destroyed rigidbody throws, as the engine's does.
+        /// Reading the velocity of a destroyed rigidbody throws, as the engine's does.
         /// </summary>
-        public Vector3 velocity { get => Alive(m_Velocity); set => m_Velocity = value; }
-        public Vector3 angularVelocity { get => Alive(m_AngularVelocity); set => m_AngularVelocity = value; }
+        public Vector3 velocity { get => m_Destroyed ? throw new InvalidOperationException("The Rigidbody has been destroyed.") : m_Velocity; set => m_Velocity = value; }
+        public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-
-        private Vector3 Alive(Vector3 value) => m_Destroyed ? throw new InvalidOperationException("The Rigidbody has been destroyed.") : value;
     }
 
     public class Collider : Component
