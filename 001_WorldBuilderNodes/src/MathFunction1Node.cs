@@ -128,33 +128,33 @@ namespace WorldBuilder.Nodes
                         m_Result = Mathf.Atan(x);
                         break;
 
-                    // 0.0174532924f is π/180, which converts degrees to radians. For example, "deg
-                    // sin" of 90 gives sin(π/2) = 1. The inverse functions take a ratio and give
-                    // degrees through 57.29578f (180/π), so "deg asin" of 1 gives 90.
+                    // Mathf.Deg2Rad converts degrees to radians. For example, "deg sin" of 90 gives
+                    // sin(π/2) = 1. The inverse functions take a ratio and give degrees through
+                    // Mathf.Rad2Deg, so "deg asin" of 1 gives 90.
                     case "deg sin":
-                        m_Result = Mathf.Sin(0.0174532924f * x);
+                        m_Result = Mathf.Sin(Mathf.Deg2Rad * x);
                         break;
                     case "deg cos":
-                        m_Result = Mathf.Cos(0.0174532924f * x);
+                        m_Result = Mathf.Cos(Mathf.Deg2Rad * x);
                         break;
                     case "deg tan":
-                        m_Result = Mathf.Tan(0.0174532924f * x);
+                        m_Result = Mathf.Tan(Mathf.Deg2Rad * x);
                         break;
                     case "deg asin":
-                        m_Result = 57.29578f * Mathf.Asin(x);
+                        m_Result = Mathf.Rad2Deg * Mathf.Asin(x);
                         break;
                     case "deg acos":
-                        m_Result = 57.29578f * Mathf.Acos(x);
+                        m_Result = Mathf.Rad2Deg * Mathf.Acos(x);
                         break;
                     case "deg atan":
-                        m_Result = 57.29578f * Mathf.Atan(x);
+                        m_Result = Mathf.Rad2Deg * Mathf.Atan(x);
                         break;
                     case "deg to rad":
-                        m_Result = 0.0174532924f * x;
+                        m_Result = Mathf.Deg2Rad * x;
                         break;
                     case "rad to deg":
-                        // 57.29578f is 180/π. For example, "rad to deg" of π gives 180.
-                        m_Result = 57.29578f * x;
+                        // For example, "rad to deg" of π gives 180.
+                        m_Result = Mathf.Rad2Deg * x;
                         break;
 
                     // Mathf.Log10 and Mathf.Log of 0 give -Infinity, and of negative numbers give
@@ -166,8 +166,8 @@ namespace WorldBuilder.Nodes
                         m_Result = Mathf.Log(x);
                         break;
                     case "* PI":
-                        // This float is π, so "* PI" of 2 gives about 6.2831855.
-                        m_Result = 3.14159274f * x;
+                        // For example, "* PI" of 2 gives about 6.2831855.
+                        m_Result = Mathf.PI * x;
                         break;
                     case "Abs":
                         m_Result = Mathf.Abs(x);
