@@ -15,7 +15,7 @@ namespace WorldBuilder.Nodes
         InputBase m_AVector3;
         InputBase m_BVector3;
 
-        Vector3Output m_FloatOutput;
+        Vector3Output m_ResultOutput;
         Vector3 m_Result;
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace WorldBuilder.Nodes
             Guid aVectorId, Guid aVectorRef,
             Guid bVectorId, Guid bVectorRef,
             Guid flowOutputId, Guid flowOutputRef,
-            Guid floatOutputId, Guid floatOutputRef)
+            Guid resultOutputId, Guid resultOutputRef)
         {
             var flowInput = new InputBase(NodeTree, nodeInstanceGuid, flowInputId, "", VarType.Flow, SYMBOL_FLOW);
             flowInput.OutputReference = flowInputRef;
@@ -84,10 +84,10 @@ namespace WorldBuilder.Nodes
             
             // The output reads m_Result lazily, so it returns the sum from the last run, or
             // Vector3.zero if the node has not run yet.
-            m_FloatOutput = new Vector3Output(NodeTree, nodeInstanceGuid, floatOutputId, () => m_Result, false);
-            m_FloatOutput.InputReference = floatOutputRef;
-            m_FloatOutput.DisplayName = "result";
-            Outputs.Add(m_FloatOutput);
+            m_ResultOutput = new Vector3Output(NodeTree, nodeInstanceGuid, resultOutputId, () => m_Result, false);
+            m_ResultOutput.InputReference = resultOutputRef;
+            m_ResultOutput.DisplayName = "result";
+            Outputs.Add(m_ResultOutput);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace WorldBuilder.Nodes
         string m_Operation = "";
         bool m_Result = false;
 
-        DropdownField m_ListView;
+        DropdownField m_OperationDropdown;
         /// <summary>
         /// These strings must match the case labels in RunAction exactly, or the chosen operator
         /// will never be applied.
@@ -57,9 +57,9 @@ namespace WorldBuilder.Nodes
             Guid boolOutputId, Guid boolOutputRef)
         {
             m_Operation = operation;
-            m_ListView = new DropdownField(m_ComparisonList, m_ComparisonList.IndexOf(m_Operation));
-            m_ListView.RegisterValueChangedCallback(evt => m_Operation = evt.newValue);
-            Add(m_ListView);
+            m_OperationDropdown = new DropdownField(m_ComparisonList, m_ComparisonList.IndexOf(m_Operation));
+            m_OperationDropdown.RegisterValueChangedCallback(evt => m_Operation = evt.newValue);
+            Add(m_OperationDropdown);
             var flowInput = new InputBase(NodeTree, nodeInstanceGuid, flowInputId, "", VarType.Flow, SYMBOL_FLOW);
             flowInput.OutputReference = flowInputRef;
             flowInput.RunAction = RunAction;

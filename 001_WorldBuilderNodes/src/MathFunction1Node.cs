@@ -19,12 +19,12 @@ namespace WorldBuilder.Nodes
         string m_Operation = "";
         float m_Result = 0.0f;
 
-        DropdownField m_ListView;
+        DropdownField m_OperationDropdown;
         /// <summary>
         /// Each entry must match a case label in RunAction exactly; an entry without a matching
         /// case would leave the result unchanged.
         /// </summary>
-        List<string> m_ComparisonList =
+        List<string> m_FunctionList =
             new List<string> {
                 "rad sin",
                 "rad cos",
@@ -75,9 +75,9 @@ namespace WorldBuilder.Nodes
             Guid floatOutputId, Guid floatOutputRef)
         {
             m_Operation = operation;
-            m_ListView = new DropdownField(m_ComparisonList, m_ComparisonList.IndexOf(m_Operation));
-            m_ListView.RegisterValueChangedCallback(evt => m_Operation = evt.newValue);
-            Add(m_ListView);
+            m_OperationDropdown = new DropdownField(m_FunctionList, m_FunctionList.IndexOf(m_Operation));
+            m_OperationDropdown.RegisterValueChangedCallback(evt => m_Operation = evt.newValue);
+            Add(m_OperationDropdown);
             var flowInput = new InputBase(NodeTree, nodeInstanceGuid, flowInputId, "", VarType.Flow, SYMBOL_FLOW);
             flowInput.OutputReference = flowInputRef;
             flowInput.RunAction = RunAction;
