@@ -54,7 +54,7 @@ namespace WorldBuilder.AssetManagment
         /// <summary>
         /// Parallel to m_ThumbnailsSerialized: index i of one pairs with index i of the other.
         /// </summary>
-        [JsonProperty] private List<WorldBuilder.AssetManagment.Thumbnail.ThumbnailType> m_ThumbnailTypesSerialized = new List<WorldBuilder.AssetManagment.Thumbnail.ThumbnailType>();
+        [JsonProperty] private List<ThumbnailType> m_ThumbnailTypesSerialized = new List<ThumbnailType>();
         private List<Thumbnail> m_Thumbnails;
 
         /// <summary>

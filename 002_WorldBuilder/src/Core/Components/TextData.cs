@@ -44,12 +44,12 @@ namespace WorldBuilder.Core.Components
 
             int index = GetLanguageIndex();
             // Throws if the key is missing.
-            string temp = m_TextLibrary[key][index];
+            string text = m_TextLibrary[key][index];
             int englishIndex = m_Languages.FindIndex(l => l.Key == "english");
-            if (string.IsNullOrEmpty(temp) && englishIndex >= 0) temp = m_TextLibrary[key][englishIndex]; // Default to english if no translation is valid
-            if (string.IsNullOrEmpty(temp)) temp = key; // Use the key if the english doesn't work either
-            if (string.IsNullOrEmpty(temp)) temp = "NO TEXT FOUND"; // Else print NO TEXT FOUND
-            return temp;
+            if (string.IsNullOrEmpty(text) && englishIndex >= 0) text = m_TextLibrary[key][englishIndex]; // Default to english if no translation is valid
+            if (string.IsNullOrEmpty(text)) text = key; // Use the key if the english doesn't work either
+            if (string.IsNullOrEmpty(text)) text = "NO TEXT FOUND"; // Else print NO TEXT FOUND
+            return text;
         }
 
         public void AssignValue(string value)
@@ -131,9 +131,8 @@ namespace WorldBuilder.Core.Components
                 {
                     if(fieldString == fieldName.ToLower())
                     {
-                        var index = i;
                         var lang = new Language();
-                        lang.Index = index;
+                        lang.Index = i;
                         lang.Key = fieldString;
                         m_Languages.Add(lang);
                         break;
